@@ -54,7 +54,7 @@ namespace Renritia
         public DmMsSwitch(DmCsi csi, string curHost)
         {
             m_Csi = csi;
-            m_ConnProperty = csi.connProp;
+            m_ConnProperty = csi.ConnProperty;
         }
 
         public DmMsg MsSwitch(DmMsg SendMsg, DmMsg RecvMsg, int svr)
@@ -125,7 +125,7 @@ namespace Renritia
             }
             else if (beginSvr != svrNow - 1)
             {
-                if (MsSwitch(SendMsg, RecvMsg, svrNow) != null)
+                if (MsSwitch(SendMsg, RecvMsg, beginSvr) == null)
                 {
                     DmError.ThrowDmException(DmErrorDefinition.ECNET_COMMUNITION_ERROR);
                 }
@@ -225,10 +225,10 @@ namespace Renritia
             switch (svrStat)
             {
                 case SVR_STATUS_SUSPEND:
-                    // A suspended standby has no state of its own and is reported as
-                    // SVR_NORMAL_SUSPEND.
                     if (svrMode == SYS_MODE_PRIMARY)
                         return SVR_PRIMARY_SUSPEND;
+                    else if (svrMode == SYS_MODE_STANDBY)
+                        return SVR_STANDBY_SUSPEND;
                     return SVR_NORMAL_SUSPEND;
                 case SVR_STATUS_MOUNT:
                     if (svrMode == SYS_MODE_PRIMARY)

@@ -10,9 +10,8 @@ namespace Renritia
         public static DmRwCounter GetRwCounter(string Server, int Port, double RwPercent, int threadid)
         {
             DmRwCounter dmRwCounter;
-            // The key concatenates fields without separators, so different field values can
-            // produce the same key. One counter is kept per server, port, ratio and thread id.
-            string key = Server + Port.ToString() + RwPercent.ToString() + threadid.ToString();
+            // One counter is kept per server, port, ratio and thread id.
+            string key = Server + "/" + Port.ToString() + "/" + RwPercent.ToString() + "/" + threadid.ToString();
             // The shared static dictionary is not thread-safe, so lookup and insert must happen
             // under one lock.
             lock (m_DmRwCounters)
