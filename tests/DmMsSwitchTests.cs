@@ -1,6 +1,7 @@
 #pragma warning disable 1591
 using System.Net;
 using System.Net.Sockets;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace Renritia
@@ -24,6 +25,28 @@ namespace Renritia
             int port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
             return "127.0.0.1:" + port;
+        }
+
+        /// <summary>
+        /// A server that answers one startup and login, then refuses every later connection.
+        /// </summary>
+        static string OneLoginOnly(int svrStat, int svrMode)
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            Task.Run(() =>
+            {
+                DmCommTcpip comm = new DmCommTcpip(listener.AcceptTcpClient());
+                listener.Stop();
+                DmMsg msg = new DmMsg();
+                for (int i = 0; i < 2; i++)
+                {
+                    comm.Recv(msg);
+                    msg.ResSetSvr(svrStat, svrMode);
+                    comm.Send(msg);
+                }
+            });
+            return "127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port;
         }
 
         static DmCsi Csi(params string[] serverList)
@@ -83,6 +106,13 @@ namespace Renritia
 
             Assert.Equal(best, FailOver(csi));
             Assert.Equal(DmMsSwitch.SVR_STANDBY_OPEN, csi.MsSwitch.svrStatModeChk());
+
+            // The best standby is gone when it is switched back to.
+            string mount = Server(DmMsSwitch.SVR_STATUS_MOUNT, DmMsSwitch.SYS_MODE_STANDBY);
+            csi = Csi(mount, OneLoginOnly(DmMsSwitch.SVR_STATUS_OPEN, DmMsSwitch.SYS_MODE_STANDBY), mount);
+            csi.MsSwitch.MsSwitch(m_SendMsg, m_RecvMsg, 0);
+            DmException e = Assert.Throws<DmException>(() => csi.MsSwitch.MsSwitchWithLoginSucc(m_SendMsg, m_RecvMsg, 0));
+            Assert.Equal(DmErrorDefinition.ECNET_COMMUNITION_ERROR, e.ErrorCode);
         }
 
         [Fact]
