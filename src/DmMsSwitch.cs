@@ -84,10 +84,10 @@ namespace Renritia
             // server is tried once and the starting one is skipped.
             int svrNow = rand_svr + 1; //skip the default server
             int i = 0;
-            int svrUndefined = svrStatModeChk();
+            int beginSvrStat = svrStatModeChk();
             
             // A primary, or any normal-mode server, is accepted without trying the others.
-            if (!needSwitch(svrUndefined))
+            if (!needSwitch(beginSvrStat))
             {
                 return true;
             }
@@ -109,10 +109,10 @@ namespace Renritia
                     {
                         return true;
                     }
-                    else if (GetDstSvr(svrUndefined, svrStatNew) == 2)
+                    else if (GetDstSvr(beginSvrStat, svrStatNew) == SYS_MODE_STANDBY)
                     {
                         beginSvr = svrNow;
-                        svrUndefined = svrStatNew;
+                        beginSvrStat = svrStatNew;
                     }
                 }
                 svrNow++;
@@ -273,11 +273,11 @@ namespace Renritia
         /// </summary>
         internal bool stat_need_switch(DmMsg recvMsg, int len)
         {
-            int iTmp = recvMsg.ResGetSvrMode();
+            int recvSvrMode = recvMsg.ResGetSvrMode();
             if (!m_ConnProperty.DbrwSeparate)
             {
                 if (len == 1) return false;
-                if (iTmp == SYS_MODE_STANDBY
+                if (recvSvrMode == SYS_MODE_STANDBY
                     && m_svrMode == SYS_MODE_PRIMARY)
                 {
                     return true;
@@ -285,7 +285,7 @@ namespace Renritia
             }
             else
             {
-                if (iTmp != m_svrMode)
+                if (recvSvrMode != m_svrMode)
                 {
                     return true;
                 }
