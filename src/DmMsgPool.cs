@@ -8,20 +8,19 @@ namespace Renritia
     /// </summary>
     class DmMsgPool
     {
-        private System.Collections.Generic.Stack<Renritia.DmMsg> m_Msgs;
+        private Stack<DmMsg> m_Msgs;
         private System.Threading.Mutex m_Mutex = new System.Threading.Mutex();
         public DmMsgPool()
         {
-            this.m_Msgs = new System.Collections.Generic.Stack<Renritia.DmMsg>();
-            Renritia.DmMsg dmMsg = new Renritia.DmMsg();
+            this.m_Msgs = new Stack<DmMsg>();
             // Seeds one message so the first GetMsg reuses it instead of allocating.
-            this.m_Msgs.Push(dmMsg);
+            this.m_Msgs.Push(new DmMsg());
         }
 
-        public Renritia.DmMsg GetMsg()
+        public DmMsg GetMsg()
         {
             this.m_Mutex.WaitOne();
-            Renritia.DmMsg result = null;
+            DmMsg result = null;
             if (this.m_Msgs.Count != 0)
             {
                 result = this.m_Msgs.Pop();
@@ -30,13 +29,13 @@ namespace Renritia
             {
                 // An empty pool never blocks; it allocates a fresh message that joins the pool
                 // once released.
-                result = new Renritia.DmMsg();
+                result = new DmMsg();
             }
             this.m_Mutex.ReleaseMutex();
             return result;
         }
 
-        public void ReleasMsg(Renritia.DmMsg msg)
+        public void ReleasMsg(DmMsg msg)
         {
             this.m_Mutex.WaitOne();
             // No duplicate check, so releasing the same message twice lets two later callers
